@@ -32,7 +32,7 @@ namespace Jallatia.Autobahn.ItemSystem
             {
                 if (tuts.Contains(name))
                 {
-                    Hint.PlayerDetection = GameplayToggle.PlayerDetectionType.Triggered;
+                    Hint.PlayerDetection = GameplayToggle.PlayerDetectionType.None;
                 }
             });
         }

@@ -7,6 +7,7 @@ using Jallatia.Autobahn.Generic;
 using Jallatia.Autobahn.News;
 using UnityEngine;
 using UnityEngine.Events;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Jallatia.Autobahn.Steam
 {
