@@ -187,7 +187,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (var go in All.ToList())
+            foreach (var go in All.Where(g => g.transform.parent is null).ToList())
                 DestroyNow(go);
             PendingDestroys.Clear();
             SceneManager.Pending = null;
