@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Example;
@@ -58,6 +59,36 @@ namespace Tests
             Assert.Contains("<color=red>Gotta go fast:</color> Escaping is easier the faster you are", Text("Achievements text"));
             Click("Stats");
             Assert.StartsWith("<color=blue>Highscore:</color> 321", Text("Stats text"));
+        }
+
+        [Fact]
+        public void AchievementsScreenTellsTheThreeScoreAchievementsApart()
+        {
+            Game();
+            SteamAchievements.Instance.MoreThan100Score.Granted = true;
+            Click("Achievements");
+            var lines = Text("Achievements text").Split('\n');
+            Assert.StartsWith("<color=green>Amateur bank robber:", lines[1]);
+            Assert.StartsWith("<color=red>Making a fool of the police:", lines[2]);
+            Assert.StartsWith("<color=red>Most wanted:", lines[3]);
+        }
+
+        [Fact]
+        public void NewsHelicopterFliesAtItsSpeedOverTheRunnerAndAirsEpisodes()
+        {
+            NewsHelicopter heli = null;
+            Host.Load(() =>
+            {
+                var news = News().NewsShow;
+                heli = Add<NewsHelicopter>("Helicopter");
+                (heli.Tracking, heli.Show, heli.Speed) = (RunnerOnRoad(30f).Character, news, 2f);
+                (heli.SearchLight, heli.Cameras) = (Add<Light>("Search light"), new List<Camera> {Add<Camera>("Camera")});
+                (heli.MinOffset, heli.MaxOffset, heli.OffsetInterval) = (new Vector3(10, 0, 0), new Vector3(10, 0, 0), 100f);
+            });
+            Host.Seconds(1f);
+            Assert.Equal(2f, heli.transform.localPosition.x, 1);
+            Assert.NotNull(heli.Show.CurrentShow);
+            Assert.True(heli.Cameras[0].enabled);
         }
 
         [Fact]

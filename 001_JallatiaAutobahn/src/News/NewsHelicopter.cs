@@ -52,9 +52,8 @@ namespace Jallatia.Autobahn.News
       var helicopter = transform;
       var helicopterPosition = helicopter.localPosition;
       var trackingPosition = Tracking.transform.position;
-      // This value is used as the move step and as the Slerp and Lerp factor; Lerp and Slerp clamp
-      // factors above 1, making the motion snap.
-      var time = Speed - Time.deltaTime;
+      // This value is used as the move step and as the Slerp and Lerp factor.
+      var time = Speed * Time.deltaTime;
 
       helicopter.localPosition = Vector3.MoveTowards(helicopterPosition, Offset, time);
       if (_timeToNextOffset <= 0f)

@@ -38,10 +38,10 @@ namespace Jallatia.Autobahn.UI
             Write(sb, achievements.MoreThan100Score.Current,
                 "Amateur bank robber", "Reached more than 100 score!", "Try escaping from the police for a while"
             );
-            Write(sb, achievements.MoreThan100Score.Current,
+            Write(sb, achievements.MoreThan1000Score.Current,
                 "Making a fool of the police", "Reached more than 1000 score!", "The police won't go easy on you"
             );
-            Write(sb, achievements.MoreThan100Score.Current,
+            Write(sb, achievements.MoreThan10000Score.Current,
                 "Most wanted", "Reached more than 10000 score!", "Elude the police for as long as you can..."
             );
             Write(sb, achievements.ReachedMaxSpeed.Current,
