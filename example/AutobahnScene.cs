@@ -103,7 +103,7 @@ namespace Example
             (character.Body.mass, character.Body.constraints) = (20f, RigidbodyConstraints.FreezeRotation);
             go.AddComponent<Animator>();
             Box(go, new Vector3(1, 2, 1));
-            character.JumpHeight = 8f;
+            character.JumpHeight = 12f;
             character.GroundLayer = LayerMask.GetMask("Default");
             character.Models = new[] {Go("Model runner", go.transform), Go("Model robber", go.transform)};
             var blood = Fx("Blood", 2f);
@@ -155,6 +155,8 @@ namespace Example
             vehicle.AccelerationEmergencyDistanceLayerMask = LayerMask.GetMask("Default");
             vehicle.ExplosionFxPrefab = Fx("Explosion", 1f);
             vehicle.BreakDownFxPrefab = Fx("Smoke", 30f);
+            var smoke = vehicle.BreakDownFxPrefab.AddComponent<IncreaseSpawnParticleOverTime>();
+            (smoke.ParticleSystem, smoke.StartRateOverTime, smoke.EndRateOverTime, smoke.RateMultiplier) = (smoke.GetComponent<ParticleSystem>(), 5, 50, 10f);
             var horn = Go("Horn", car.transform);
             Sound(horn, Host.Clip("horn", 0.5f), false);
             vehicle.Horn = horn.AddComponent<Horn>();
@@ -218,6 +220,9 @@ namespace Example
             var pickup = Add<ItemPickup>("Item pickup", section, position);
             Box(pickup.gameObject, new Vector3(2, 2, 2), Vector3.up, true);
             pickup.ItemPrefabs = items;
+            var box = Add<Spin>("Pickup box", pickup.transform, Vector3.up);
+            (box.Speed, box.Directions) = (90f, new Unity.Mathematics.bool3(false, true, false));
+            box.gameObject.AddComponent<Hover>().Magnitude = 0.25f;
             var text = Text("Pickup hint text", pickup.transform, "Run into the box to pick up an item");
             pickup.Hint = Toggle("Pickup hint", pickup.transform, true, text.gameObject);
             pickup.Hint.ActionInitial = GameplayToggle.Action.Disable;
@@ -249,6 +254,14 @@ namespace Example
                     lane[i].NextDrivingPoints = new[] {lane[i + 1]};
             lanes[1][1].NextDrivingPoints = new[] {lanes[1][2], lanes[2][2]};
             lanes[2][1].NextDrivingPoints = new[] {lanes[2][2], lanes[1][2]};
+            foreach (var x in new[] {-20f, 20f})
+            {
+                var trees = Add<RandomPrefab>("Trees", go.transform, new Vector3(x, 0, length / 2));
+                foreach (var tree in new[] {"Oak", "Pine", "Birch"})
+                    Go(tree, trees.transform);
+            }
+
+            Add<Move>("Cloud", go.transform, new Vector3(0, 40, length / 2)).DirectionMax = new Vector3(2, 0, 1);
             return section;
         }
 
@@ -400,6 +413,8 @@ namespace Example
             lanePicker.ItemUsageLaneHighlight = Add<TweenPosition>("Lane highlight", gameUI.transform);
             (lanePicker.ItemUsageLaneHighlight.Type, lanePicker.ItemUsageLaneHighlight.Speed) = (TweenPosition.TweenType.LocalPosition, 20f);
             lanePicker.ItemUsageLaneHighlight.gameObject.SetActive(false);
+            var pulse = lanePicker.ItemUsageLaneHighlight.gameObject.AddComponent<Pulse>();
+            (pulse.Min, pulse.Max, pulse.Speed) = (Vector3.one, Vector3.one * 1.2f, 4f);
             lanePicker.ItemUsageSprite = Add<SpriteRenderer>("Item in use", gameUI.transform);
 
             var pausePanel = Go("Pause screen", canvas);
@@ -412,6 +427,9 @@ namespace Example
             // The news ticker and the game over screen listen from objects that stay active.
             var ticker = Add<NewsUIController>("News ticker", canvas);
             var tickerPanel = Go("Ticker", ticker.transform);
+            var stripes = tickerPanel.AddComponent<Image>();
+            (stripes.sprite, stripes.rectTransform.sizeDelta) = (Host.Sprite("Ticker stripes", 16, 64), new Vector2(1920, 48));
+            tickerPanel.AddComponent<RepeatingImage>().Image = stripes;
             (ticker.Show, ticker.TickerSpeed, ticker.NewsText) = (achievements.NewsShow, 400f, Text("News text", tickerPanel.transform));
             ticker.NewsGameplayToggle = Toggle("Ticker shown", ticker.transform, true, tickerPanel);
             var gameOver = Add<GameOverUIController>("Game over", canvas);

@@ -39,7 +39,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
         Space,
         A,
         D,
@@ -49,7 +48,6 @@ namespace UnityEngine
         DownArrow,
         RightArrow,
         LeftArrow,
-        Escape,
         Mouse0,
         Mouse1
     }

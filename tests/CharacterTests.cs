@@ -56,7 +56,7 @@ namespace Tests
             grounded.Jump();
             overTheEdge.Jump();
             Host.Seconds(0.2f);
-            Assert.InRange(grounded.transform.position.y, 1.5f, 3f);
+            Assert.InRange(grounded.transform.position.y, 1.5f, 4f);
             Assert.False(grounded.IsGrounded());
             Assert.Equal(1f, overTheEdge.transform.position.y);
         }

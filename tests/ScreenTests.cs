@@ -207,6 +207,8 @@ namespace Tests
             Host.Frame();
             Assert.Equal(0f, Find<TweenPosition>("Lane highlight").transform.localPosition.x);
             Assert.True(Find<Transform>(runner.Items[1].Tutorial.name));
+            runner.ForceStagger();
+            Assert.True(Find<Transform>("Staggered hint"));
         }
 
         [Fact]

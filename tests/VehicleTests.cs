@@ -71,13 +71,16 @@ namespace Tests
         }
 
         [Fact]
-        public void PloppedWheelBreaksItsCarDownAndCarsExplodeWhenTheyCollide()
+        public void PloppedWheelBreaksItsCarDownAndStaggersARunnerAndCarsExplodeWhenTheyCollide()
         {
             Vehicle car = null, crashing = null, crashed = null;
             Wheel wheel = null;
+            Character runner = null;
             Host.Load(() =>
             {
                 AutobahnScene.News();
+                runner = AutobahnScene.Runner(new Vector3(-0.8f, 1, -6)).Character;
+                runner.enabled = false;
                 var prefab = AutobahnScene.Car("Car", 0f);
                 car = Parked(prefab, Vector3.zero);
                 wheel = car.GetComponentInChildren<Wheel>();
@@ -90,7 +93,10 @@ namespace Tests
             Assert.Null(wheel.transform.parent);
             Assert.True(wheel.GetComponent<Rigidbody>() && car.GetComponentInChildren<ParticleSystem>());
             Assert.True(car.LeftBlinkers[0].Blinking && car.RightBlinkers[0].Blinking);
-            Host.Seconds(0.2f);
+            wheel.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, -20);
+            Host.Seconds(0.5f);
+            Assert.True(runner.IsStaggered);
+            Assert.Equal(runner.CurrentExpectedSpeed - 1f, runner.CurrentAbsoluteSpeed);
             Assert.False(crashing || crashed);
             Assert.Equal(3, Object.FindObjectsOfType<ParticleSystem>().Length);
             Host.Seconds(3f);
