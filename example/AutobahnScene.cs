@@ -41,10 +41,13 @@ namespace Example
         private static T Add<T>(string name, Transform parent = null, Vector3 position = default) where T : Component =>
             Go(name, parent, position).AddComponent<T>();
 
+        /// <summary>A trigger goes on the layer that rays pass through, so that cars and the ground check ignore it.</summary>
         private static BoxCollider Box(GameObject go, Vector3 size, Vector3 center = default, bool trigger = false)
         {
             var box = go.AddComponent<BoxCollider>();
             (box.size, box.center, box.isTrigger) = (size, center, trigger);
+            if (trigger)
+                go.layer = LayerMask.NameToLayer("Ignore Raycast");
             return box;
         }
 

@@ -16,8 +16,6 @@ namespace UnityEngine
         public void SetBool(int id, bool value) => _parameters[id] = value ? 1f : 0f;
         public void SetFloat(int id, float value) => _parameters[id] = value;
         public void SetTrigger(int id) => _parameters[id] = 1f;
-        public bool GetBool(int id) => GetFloat(id) != 0f;
-        public float GetFloat(int id) => _parameters.TryGetValue(id, out var value) ? value : 0f;
     }
 
     public class AudioClip : Object
@@ -66,12 +64,9 @@ namespace UnityEngine
 
     public enum ParticleSystemRenderMode
     {
-        Billboard,
-        Stretch,
-        HorizontalBillboard,
-        VerticalBillboard,
-        Mesh,
-        None
+        Billboard = 0,
+        Mesh = 4,
+        None = 5
     }
 
     public class ParticleSystemRenderer : Renderer

@@ -60,10 +60,6 @@ namespace UnityEngine
         internal bool WasActive;
         private bool _activeSelf = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name, params Type[] components) : this(name, false)
         {
             foreach (var type in components)
@@ -102,9 +98,8 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
-            foreach (var required in new[] {require.m_Type0, require.m_Type1, require.m_Type2})
-                if (required != null && !GetComponent(required))
-                    AddComponent(required);
+                if (!GetComponent(require.m_Type0))
+                    AddComponent(require.m_Type0);
             var component = AddComponentRaw(type);
             SerializedFields.ApplyDefaults(component, 0);
             Engine.Refresh(this);
@@ -184,7 +179,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => m_Enabled && gameObject.activeInHierarchy;
         internal override bool IsEnabled => m_Enabled;
     }
 
@@ -219,13 +213,8 @@ namespace UnityEngine
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
 
         public RequireComponent(Type requiredComponent) => m_Type0 = requiredComponent;
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) =>
-            m_Type1 = requiredComponent2;
     }
 }
 

@@ -46,21 +46,13 @@ namespace UnityEngine
     public enum RigidbodyConstraints
     {
         None = 0,
-        FreezePositionX = 2,
-        FreezePositionY = 4,
-        FreezePositionZ = 8,
         FreezeRotationX = 16,
-        FreezeRotationY = 32,
         FreezeRotationZ = 64,
-        FreezePosition = 14,
-        FreezeRotation = 112,
-        FreezeAll = 126
+        FreezeRotation = 112
     }
 
     public enum ForceMode
     {
-        Force = 0,
-        Acceleration = 5,
         Impulse = 1,
         VelocityChange = 2
     }
@@ -90,13 +82,7 @@ namespace UnityEngine
 
         public void MoveRotation(Quaternion target) => _moveRotation = target;
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += mode switch
-        {
-            ForceMode.Impulse => force / mass,
-            ForceMode.VelocityChange => force,
-            ForceMode.Acceleration => force * Time.fixedDeltaTime,
-            _ => force / mass * Time.fixedDeltaTime
-        };
+        public void AddForce(Vector3 force, ForceMode mode) => velocity += mode == ForceMode.Impulse ? force / mass : force;
 
         internal void Step(float dt)
         {
@@ -112,8 +98,6 @@ namespace UnityEngine
     {
         public Collider collider;
         public float distance;
-        public Vector3 point;
-        public Transform transform => collider.transform;
     }
 
     public class Collision
@@ -172,7 +156,7 @@ namespace UnityEngine
                 if (near <= far && !inside && near < best)
                 {
                     best = near;
-                    hitInfo = new RaycastHit {collider = collider, distance = near, point = origin + dir * near};
+                    hitInfo = new RaycastHit {collider = collider, distance = near};
                 }
             }
 
