@@ -22,9 +22,9 @@ namespace Example
     public static class AutobahnScene
     {
         /// <summary>The road's lanes: x of the oncoming lane and of the two lanes the runner's way.</summary>
-        public static readonly float[] Lanes = {-5f, 0f, 5f};
+        private static readonly float[] Lanes = {-5f, 0f, 5f};
 
-        public const float SectionLength = 60f;
+        private const float SectionLength = 60f;
 
         /// <summary>The active scene object of that name, or its instance's "(Clone)".</summary>
         public static T Find<T>(string name) where T : Component => Object.FindObjectsOfType<T>()
@@ -58,7 +58,7 @@ namespace Example
             return label;
         }
 
-        public static GameplayToggle Toggle(string name, Transform parent, bool state, params GameObject[] shown)
+        private static GameplayToggle Toggle(string name, Transform parent, bool state, params GameObject[] shown)
         {
             var toggle = Add<GameplayToggle>(name, parent);
             (toggle.State, toggle.GameObjects) = (state, shown);
@@ -90,7 +90,7 @@ namespace Example
             return fx;
         }
 
-        public static GameObject Hint(string name, string text)
+        private static GameObject Hint(string name, string text)
         {
             var hint = Host.Prefab(name);
             hint.AddComponent<TextMeshProUGUI>().text = text;

@@ -128,7 +128,7 @@ namespace UnityEngine
                 LoadScene(index);
         }
 
-        internal static void FlushDestroys()
+        private static void FlushDestroys()
         {
             while (PendingDestroys.Count > 0)
             {

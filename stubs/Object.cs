@@ -26,9 +26,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !IsNull(o);
 
-        public override bool Equals(object other) => other is Object o ? this == o : other is null && IsNull(this);
-        public override int GetHashCode() => base.GetHashCode();
-
         public static T Instantiate<T>(T original) where T : Object => Engine.Instantiate(original, null, null, null);
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object =>
@@ -60,10 +57,8 @@ namespace UnityEngine
         internal bool WasActive;
         private bool _activeSelf = true;
 
-        public GameObject(string name, params Type[] components) : this(name, false)
+        public GameObject(string name) : this(name, false)
         {
-            foreach (var type in components)
-                AddComponent(type);
         }
 
         internal GameObject(string name, bool asset)

@@ -30,13 +30,9 @@ namespace UnityEngine
             set => m_LocalScale = value;
         }
 
-        public Transform parent
-        {
-            get => _parent;
-            set => SetParent(value);
-        }
+        public Transform parent => _parent;
 
-        public Transform root => _parent is not null ? _parent.root : this;
+        internal Transform root => _parent is not null ? _parent.root : this;
         public int childCount => _children.Count;
         public Transform GetChild(int index) => _children[index];
 
@@ -71,7 +67,7 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 point) => position + rotation * Vector3.Scale(lossyScale, point);
 
-        public Vector3 InverseTransformPoint(Vector3 point)
+        internal Vector3 InverseTransformPoint(Vector3 point)
         {
             var local = Quaternion.Inverse(rotation) * (point - position);
             var scale = lossyScale;
