@@ -10,7 +10,9 @@ using Jallatia.Autobahn.ItemSystem;
 using Jallatia.Autobahn.News;
 using Jallatia.Autobahn.Steam;
 using Jallatia.Autobahn.UI;
+using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
@@ -46,6 +48,30 @@ namespace Tests
             Assert.Equal((0.5f, ParticleSystemRenderMode.Mesh), (Find<Slider>("Volume").value, blood.renderMode));
             Assert.True(mixer.GetFloat("MasterVolume", out volume) && volume == 0f);
             Assert.Equal("Reset 0 Tutorials", Text("Reset tutorials"));
+        }
+
+        [Fact]
+        public void ClosedSettingsScreenCountsNewHintsAndALeftSceneNoLonger()
+        {
+            Game();
+            Click("Settings");
+            var label = Find<Button>("Reset tutorials").GetComponentInChildren<TMP_Text>();
+            Click("Close settings");
+            Click("Singleplayer");
+            Find<Player>("Runner").Character.AddItemInstance(Object.FindObjectsOfType<ItemPickup>()[0].Consume());
+            Host.Frame();
+            Assert.True(Find<Transform>("Prepare item hint"));
+            Assert.Equal((1, "Reset 1 Tutorials"), (SteamAchievements.Instance.ItemsPickedUp.Current, label.text));
+
+            InitialCutsceneSkip.GoToSingleplayer = true;
+            SceneManager.LoadScene(0);
+            Host.Frames(3);
+            var (runner, pickups) = (Find<Player>("Runner").Character, Object.FindObjectsOfType<ItemPickup>());
+            runner.AddItemInstance(pickups[0].Consume());
+            runner.AddItemInstance(pickups[1].Consume());
+            Host.Frame();
+            Assert.True(Find<Transform>("Change item hint"));
+            Assert.Equal("Reset 1 Tutorials", label.text);
         }
 
         [Fact]

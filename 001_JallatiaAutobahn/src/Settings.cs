@@ -52,7 +52,7 @@ namespace Jallatia.Autobahn
             }
 
             /// <summary>
-            /// Setting stores the value and notifies every Use listener.
+            /// Setting stores the value and notifies every Use listener of a live object.
             /// </summary>
             public T Current
             {
@@ -60,7 +60,7 @@ namespace Jallatia.Autobahn
                 set
                 {
                     _write(Name, value);
-                    _listeners?.Invoke(value);
+                    Notify(value);
                 }
             }
 
@@ -76,7 +76,21 @@ namespace Jallatia.Autobahn
             public void Reset()
             {
                 PlayerPrefs.DeleteKey(Name);
-                _listeners?.Invoke(Current);
+                Notify(Current);
+            }
+
+            /// <summary>
+            /// A listener whose object has been destroyed, such as one of a scene left behind, is dropped.
+            /// </summary>
+            private void Notify(T value)
+            {
+                foreach (Action<T> listener in _listeners?.GetInvocationList() ?? Array.Empty<Delegate>())
+                {
+                    if (listener.Target is UnityEngine.Object owner && !owner)
+                        _listeners -= listener;
+                    else
+                        listener(value);
+                }
             }
 
             public static implicit operator T(Setting<T> setting) => setting.Current;

@@ -87,7 +87,7 @@ namespace Jallatia.Autobahn.UI
                 var tutorialsInValue = tutorials.Count();
                 ButtonTutorial.interactable = tutorialsInValue > 0;
                 // Assumes the button has a TextMeshProUGUI child; with none, this line throws.
-                ButtonTutorial.GetComponentInChildren<TextMeshProUGUI>().text =
+                ButtonTutorial.GetComponentInChildren<TextMeshProUGUI>(true).text =
                     $"Reset {tutorialsInValue} Tutorials";
             });
 
