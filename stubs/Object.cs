@@ -118,7 +118,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => Components.OfType<T>().FirstOrDefault();
         public Component GetComponent(Type type) => type == null ? null : Components.FirstOrDefault(type.IsInstanceOfType);
-        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.Subtree()
             .Where(t => includeInactive || t.gameObject.activeInHierarchy)
