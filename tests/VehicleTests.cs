@@ -1,6 +1,7 @@
 using Example;
 using Jallatia.Autobahn;
 using Jallatia.Autobahn.Driving;
+using Jallatia.Autobahn.Steering;
 using UnityEngine;
 using UnityStandIn;
 using Xunit;
@@ -11,6 +12,25 @@ namespace Tests
     /// <summary>Traffic on the driving points of the example's sections.</summary>
     public class VehicleTests
     {
+        private class Agent : SteeringAgent
+        {
+            public Vector3 Flee(Vector3 from) => FleeBehaviour(from);
+            public Vector3 Pursue(SteeringAgent target) => PursueBehaviour(target);
+            public Vector3 Evade(SteeringAgent from) => EvadeBehaviour(from);
+        }
+
+        [Fact]
+        public void SteeringFleesAndEvadesAtItsSpeedAndPursuesAheadOfTheTarget()
+        {
+            Agent agent = null, target = null;
+            Host.Load(() => (agent, target) = (Add<Agent>("agent"), Body<Agent>("target", new Vector3(10, 0, 0))));
+            (agent.Speed, agent.Body.velocity, target.Body.velocity) = (10f, new Vector3(1, 0, 0), new Vector3(0, 0, 5));
+            var velocity = agent.Body.velocity;
+            Near(new Vector3(0, 0, 10), velocity + agent.Flee(new Vector3(0, 0, -5)));
+            Near(new Vector3(10, 0, 5).normalized * 10, velocity + agent.Pursue(target));
+            Near(new Vector3(10, 0, 5).normalized * -10, velocity + agent.Evade(target));
+        }
+
         /// <summary>Two copies of a section prefab, one after the other and linked both ways.</summary>
         private static (Section, Section) Road(Section prefab)
         {

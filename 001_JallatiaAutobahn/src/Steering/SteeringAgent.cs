@@ -44,21 +44,22 @@ namespace Jallatia.Autobahn.Steering
 
         protected Vector3 FleeBehaviour(Vector3 from)
         {
-            return SeekBehaviour(from) * -1;
+            // Flipped, the seek result adds the velocity back, so it is taken off twice to head away at Speed.
+            return SeekBehaviour(from) * -1 - Body.velocity * 2;
         }
 
         protected Vector3 PursueBehaviour(SteeringAgent target)
         {
-            // Uses velocity times Speed, and subtracts rather than adds, so this point lies behind
-            // the target, not ahead of it.
-            var interceptPoint = target.Body.position - target.Body.velocity * target.Speed;
+            // Where the target will be by the time this agent covers the distance to it at its speed.
+            var predictionTime = Vector3.Distance(Body.position, target.Body.position) / Speed;
+            var interceptPoint = target.Body.position + target.Body.velocity * predictionTime;
 
             return SeekBehaviour(interceptPoint);
         }
 
         protected Vector3 EvadeBehaviour(SteeringAgent from)
         {
-            return PursueBehaviour(from) * -1;
+            return PursueBehaviour(from) * -1 - Body.velocity * 2;
         }
 
         protected void Steer(Vector3 force)
