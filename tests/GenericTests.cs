@@ -292,6 +292,10 @@ namespace Tests
             Assert.Equal(4f, increase.ParticleSystem.emission.rateOverTime.constant, 1);
             Host.Seconds(2);
             Assert.Equal(5f, increase.ParticleSystem.emission.rateOverTime.constant);
+            increase.StartRateOverTime = 0;
+            var fromZero = UnityEngine.Object.Instantiate(increase);
+            Host.Seconds(1);
+            Assert.Equal(1f, fromZero.ParticleSystem.emission.rateOverTime.constant, 1);
         }
 
         [Fact]

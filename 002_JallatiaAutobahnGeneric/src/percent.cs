@@ -29,7 +29,7 @@ namespace Jallatia.Autobahn.Generic
 
 		public float Scale(float min, float max)
 		{
-			float range = Mathf.Abs(min - max);
+			float range = max - min;
 			// At 0.5 over 10..20 this gives 15.
 			return _value * range + min;
 		}
