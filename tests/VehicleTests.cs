@@ -23,8 +23,9 @@ namespace Tests
         public void SteeringFleesAndEvadesAtItsSpeedAndPursuesAheadOfTheTarget()
         {
             Agent agent = null, target = null;
-            Host.Load(() => (agent, target) = (Add<Agent>("agent"), Body<Agent>("target", new Vector3(10, 0, 0))));
-            (agent.Speed, agent.Body.velocity, target.Body.velocity) = (10f, new Vector3(1, 0, 0), new Vector3(0, 0, 5));
+            Host.Load(() => (agent, target) = (Add<Agent>("agent"), Add<Agent>("target")));
+            (target.transform.position, agent.Speed) = (new Vector3(10, 0, 0), 10f);
+            (agent.Body.velocity, target.Body.velocity) = (new Vector3(1, 0, 0), new Vector3(0, 0, 5));
             var velocity = agent.Body.velocity;
             Near(new Vector3(0, 0, 10), velocity + agent.Flee(new Vector3(0, 0, -5)));
             Near(new Vector3(10, 0, 5).normalized * 10, velocity + agent.Pursue(target));
