@@ -117,16 +117,16 @@ namespace Tests
             Assert.Equal(GameplayToggle.PlayerDetectionType.None, pickups[2].Hint.PlayerDetection);
 
             runner.ChangeItemSelection(-1);
-            Assert.Equal(1, runner.GetSelectedIndexIndex());
+            Assert.Equal(1, runner.GetSelectedItemIndex());
             runner.PrepareUsingItem();
             var aim = runner.Items[1].transform.Find("Aim").gameObject;
             Assert.True(runner.PreparingItemUsage && aim.activeSelf);
             runner.ChangeItemSelection(1);
-            Assert.Equal(1, runner.GetSelectedIndexIndex());
+            Assert.Equal(1, runner.GetSelectedItemIndex());
             runner.CancelUsingItem();
             Assert.False(runner.PreparingItemUsage || aim.activeSelf);
             runner.ChangeItemSelection(1);
-            Assert.Equal(0, runner.GetSelectedIndexIndex());
+            Assert.Equal(0, runner.GetSelectedItemIndex());
         }
 
         /// <summary>A runner that starts with the item prefabs given and the car prefab.</summary>

@@ -38,11 +38,11 @@ namespace Tests
 
             Host.Scroll(-1);
             Host.Frame();
-            Assert.Equal(1, runner.GetSelectedIndexIndex());
+            Assert.Equal(1, runner.GetSelectedItemIndex());
             Settings.Instance.InvertItemScrollDirection.Current = true;
             Host.Scroll(-1);
             Host.Frame();
-            Assert.Equal(0, runner.GetSelectedIndexIndex());
+            Assert.Equal(0, runner.GetSelectedItemIndex());
 
             var aims = new List<int>();
             player.ItemLaneOffsetChanged.AddListener(aims.Add);

@@ -23,8 +23,8 @@ namespace Jallatia.Autobahn.Generic
 				Directions.y ? Mathf.Sin(Time.time * Speed) * Magnitude : 0f,
 				Directions.z ? Mathf.Sin(Time.time * Speed) * Magnitude : 0f
 			);
-			var pos = cur - _last;
-			transform.Translate(pos);
+			var delta = cur - _last;
+			transform.Translate(delta);
 			_last = cur;
 		}
 	}

@@ -140,7 +140,7 @@ namespace Jallatia.Autobahn
         /// Vertical velocity used by FixedUpdate. Jump sets it to JumpHeight, and Update pulls it
         /// back toward gravity.
         /// </summary>
-        private float _y;
+        private float _verticalVelocity;
         private float _gravity;
         private bool _isAlive = true;
         private float _staggerTimeLeft = 0;
@@ -155,7 +155,7 @@ namespace Jallatia.Autobahn
             _animator = GetComponent<Animator>();
 
             _gravity = Physics.gravity.y;
-            _y = _gravity;
+            _verticalVelocity = _gravity;
 
             var randomModel = Models.Random();
             foreach (var potentialModel in Models)
@@ -204,7 +204,7 @@ namespace Jallatia.Autobahn
         {
             // Velocity decays toward gravity by Body.mass per second, so a heavier body falls back
             // sooner.
-            _y = Mathf.MoveTowards(_y, _gravity, Time.deltaTime * Body.mass);
+            _verticalVelocity = Mathf.MoveTowards(_verticalVelocity, _gravity, Time.deltaTime * Body.mass);
             // The modifier grows linearly and clamps at the cap. At 0.3 per second it reaches 200
             // after about 667 seconds.
             MovementSpeedModifier = Mathf.Min(MaxMovementSpeedModifier, MovementSpeedModifier + (Time.deltaTime * MovementSpeedModifierIncrease));
@@ -273,7 +273,7 @@ namespace Jallatia.Autobahn
             int alive = _isAlive ? 1 : 0;
             float zToAdd = CurrentAbsoluteSpeed * alive;
             // The starting height acts as a floor, so the character never sinks below it.
-            float y = Mathf.Max(originalPosition.y + (_y * Time.fixedDeltaTime), _startingPosition.y);
+            float y = Mathf.Max(originalPosition.y + (_verticalVelocity * Time.fixedDeltaTime), _startingPosition.y);
 
             var originalZ = Body.position.z;
             var newPosition = new Vector3(
@@ -342,7 +342,7 @@ namespace Jallatia.Autobahn
             {
                 // Sets an upward velocity. It only works when grounded, so there is no mid-air
                 // jump.
-                _y = JumpHeight;
+                _verticalVelocity = JumpHeight;
                 if (_animator)
                 {
                     _animator.SetTrigger(AnimJumping);
@@ -538,7 +538,7 @@ namespace Jallatia.Autobahn
         /// <summary>
         /// Returns -1 when nothing valid is selected, for example when the list is empty.
         /// </summary>
-        public int GetSelectedIndexIndex()
+        public int GetSelectedItemIndex()
         {
             if (_selectedItem >= 0 && _selectedItem < Items.Count)
             {

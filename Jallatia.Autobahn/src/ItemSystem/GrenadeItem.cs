@@ -20,11 +20,11 @@ namespace Jallatia.Autobahn.ItemSystem
             var lateral = userTransform.right * (args.LaneOffset ?? 0) * JallatiaConstants.LANE_WIDTH;
             var position = userTransform.position + forward + lateral;
             position.y = 0.5f;
-            var plank = Instantiate(GrenadePrefab, position, Quaternion.identity);
-            plank.transform.forward = forward;
+            var grenade = Instantiate(GrenadePrefab, position, Quaternion.identity);
+            grenade.transform.forward = forward;
             // Velocity is along world z whatever the user's facing, Speed units per second faster
             // than the user.
-            plank.Velocity = new Vector3(0, 0, speed);
+            grenade.Velocity = new Vector3(0, 0, speed);
         }
     }
 }

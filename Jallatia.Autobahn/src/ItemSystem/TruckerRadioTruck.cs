@@ -111,8 +111,8 @@ namespace Jallatia.Autobahn.ItemSystem
             {
                 // Pushes the character one lane toward x 0: a character right of centre moves -1,
                 // otherwise +1.
-                var speedChange = transform.position.x > 0 ? -1 : 1;
-                character.SwitchLane(speedChange, true);
+                var laneDirection = transform.position.x > 0 ? -1 : 1;
+                character.SwitchLane(laneDirection, true);
             }
         }
     }

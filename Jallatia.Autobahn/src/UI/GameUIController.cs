@@ -77,17 +77,17 @@ namespace Jallatia.Autobahn.UI
                 ShowTutorialPrefab(item.Tutorial);
         }
 
-        private void OnItemChanged(int arg0)
+        private void OnItemChanged(int selectedIndex)
         {
             RegenerateItemIcons();
         }
 
-        private void OnItemRemoved(Item arg0)
+        private void OnItemRemoved(Item item)
         {
             RegenerateItemIcons();
         }
 
-        private void OnItemAdded(Item arg0)
+        private void OnItemAdded(Item item)
         {
             RegenerateItemIcons();
 

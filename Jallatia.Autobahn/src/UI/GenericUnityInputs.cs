@@ -61,11 +61,11 @@ namespace Jallatia.Autobahn.UI
                 native.onValueChanged.AddListener(OnValueChanged);
             }
 
-            private void OnValueChanged(bool arg0)
+            private void OnValueChanged(bool newValue)
             {
                 // Raised for changes made in code through Value as well as by the user, because
                 // the setter goes through the control's own value.
-                OnChanged.Invoke(new InputEvent.Args {Target = this, NewValue = arg0});
+                OnChanged.Invoke(new InputEvent.Args {Target = this, NewValue = newValue});
             }
 
             public override bool Value
@@ -89,9 +89,9 @@ namespace Jallatia.Autobahn.UI
                 native.onValueChanged.AddListener(OnValueChanged);
             }
 
-            private void OnValueChanged(float arg0)
+            private void OnValueChanged(float newValue)
             {
-                OnChanged.Invoke(new InputEvent.Args {Target = this, NewValue = arg0});
+                OnChanged.Invoke(new InputEvent.Args {Target = this, NewValue = newValue});
             }
 
             public override percent Value
@@ -110,9 +110,9 @@ namespace Jallatia.Autobahn.UI
                 native.onValueChanged.AddListener(OnValueChanged);
             }
 
-            private void OnValueChanged(float arg0)
+            private void OnValueChanged(float newValue)
             {
-                OnChanged.Invoke(new InputEvent.Args {Target = this, NewValue = arg0});
+                OnChanged.Invoke(new InputEvent.Args {Target = this, NewValue = newValue});
             }
 
             public override float Value

@@ -24,30 +24,30 @@ namespace Jallatia.Autobahn.UI
             Player.Character.OnItemPreparing.AddListener(OnItemPreparing);
         }
 
-        private void OnItemPreparing(Item arg0)
+        private void OnItemPreparing(Item item)
         {
             // Only lane items force the highlight to appear; for other items it follows lane
             // changes only while it is already visible.
             HighlightLane(
                 Player.ItemUsageTarget,
-                arg0,
-                arg0.UsageKind == Item.ItemUsageKind.Lane
+                item,
+                item.UsageKind == Item.ItemUsageKind.Lane
             );
         }
 
-        private void OnItemUnPreparing(Item arg0)
+        private void OnItemUnPreparing(Item item)
         {
-            HighlightLane(null, arg0);
+            HighlightLane(null, item);
         }
 
-        private void OnItemLaneOffsetChanged(int arg0)
+        private void OnItemLaneOffsetChanged(int laneOffset)
         {
-            HighlightLane(arg0, Player.Character.GetSelectedItem());
+            HighlightLane(laneOffset, Player.Character.GetSelectedItem());
         }
 
-        private void OnItemUsed(Item arg0)
+        private void OnItemUsed(Item item)
         {
-            HighlightLane(null, arg0);
+            HighlightLane(null, item);
         }
 
         /// <summary>

@@ -54,14 +54,14 @@ namespace Jallatia.Autobahn.UI
             // The spaces padding both ends let the text scroll in from empty and out to empty, and
             // the measured width covers that padding.
             var completeString = "     +++ " + storyBreaks + " +++     ";
-            Vector2 vector2 = NewsText.GetPreferredValues(completeString);
-            _tickerWidth = vector2.x;
+            Vector2 preferredSize = NewsText.GetPreferredValues(completeString);
+            _tickerWidth = preferredSize.x;
             _tickerProgress = 0;
             NewsText.text = completeString;
 
             // The rect is sized to the measured preferred size so the text lays out on one line
             // and does not wrap.
-            NewsText.rectTransform.sizeDelta = vector2;
+            NewsText.rectTransform.sizeDelta = preferredSize;
             NewsGameplayToggle.Set(true);
         }
     }

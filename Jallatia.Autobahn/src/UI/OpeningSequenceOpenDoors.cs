@@ -30,8 +30,8 @@ namespace Jallatia.Autobahn.UI
             // Opening plays the curve forward from 0 to 1 and closing plays it backward from 1 to
             // 0; for example, with TimeToOpen 1 and 0.25 seconds into opening, the curve is read
             // at 0.25.
-            var coiso = _opening ? Curve.Evaluate(_time / TimeToOpen) : Curve.Evaluate((TimeToOpen - _time) / TimeToOpen);
-            var rot = Rotation * coiso;
+            var openAmount = _opening ? Curve.Evaluate(_time / TimeToOpen) : Curve.Evaluate((TimeToOpen - _time) / TimeToOpen);
+            var rot = Rotation * openAmount;
             var rotEulerLeft = Left.localRotation.eulerAngles;
             rotEulerLeft.y = rot;
             Left.localRotation = Quaternion.Euler(rotEulerLeft);

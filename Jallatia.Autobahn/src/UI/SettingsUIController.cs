@@ -84,11 +84,11 @@ namespace Jallatia.Autobahn.UI
             // zero finished, the button is disabled, since there is nothing to reset.
             Settings.Instance.TutorialsFinished.Use(tutorials =>
             {
-                var tutorialsInValue = tutorials.Count();
-                ButtonTutorial.interactable = tutorialsInValue > 0;
+                var finishedCount = tutorials.Count();
+                ButtonTutorial.interactable = finishedCount > 0;
                 // Assumes the button has a TextMeshProUGUI child; with none, this line throws.
                 ButtonTutorial.GetComponentInChildren<TextMeshProUGUI>(true).text =
-                    $"Reset {tutorialsInValue} Tutorials";
+                    $"Reset {finishedCount} Tutorials";
             });
 
             // Only clears the stored list; the label and interactable state update through the Use
