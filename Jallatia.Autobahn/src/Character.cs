@@ -277,7 +277,7 @@ namespace Jallatia.Autobahn
 
             var originalZ = Body.position.z;
             var newPosition = new Vector3(
-                (_laneSwitchProgress * 5f) + _startingPosition.x,
+                (_laneSwitchProgress * JallatiaConstants.LANE_WIDTH) + _startingPosition.x,
                 y,
                 originalPosition.z + (zToAdd * Time.fixedDeltaTime));
             Body.MovePosition(newPosition);

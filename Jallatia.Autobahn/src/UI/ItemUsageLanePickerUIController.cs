@@ -69,7 +69,7 @@ namespace Jallatia.Autobahn.UI
             {
                 // Lanes are 5 units apart, so for example an offset of -1 puts the highlight at x
                 // = -5.
-                var x = offset.Value * 5f;
+                var x = offset.Value * JallatiaConstants.LANE_WIDTH;
                 ItemUsageLaneHighlight.Target = new Vector3(x, 0f);
                 ItemUsageLaneHighlight.gameObject.SetActive(true);
             }
