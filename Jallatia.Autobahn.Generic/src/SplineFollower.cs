@@ -66,8 +66,7 @@ namespace Jallatia.Autobahn.Generic
 			// LookRotation fails on a zero vector, so the old target rotation is kept.
 			if (!newDirection.Equals(Vector3.zero))
 			{
-				var newTargetRotation = Quaternion.LookRotation(newDirection);
-				_targetRotation = newTargetRotation;
+				_targetRotation = Quaternion.LookRotation(newDirection);
 			}
 
 			// Turns at RotationSpeed degrees per second at most.

@@ -164,7 +164,7 @@ namespace Jallatia.Autobahn.Driving
                         {
                             // A Character is preferred over an agent as the honk target when the
                             // collider has both.
-                            hit = hitCharacter ? hitCharacter : (Object) hitVehicle;
+                            hit = hitCharacter ? hitCharacter : hitVehicle;
                         }
                     }
                 }

@@ -98,7 +98,7 @@ namespace Jallatia.Autobahn.UI
             {
                 // The native control is stored as Object, so each getter and setter casts it back
                 // to its concrete type.
-                get => (percent) ((Slider) Native).value;
+                get => ((Slider) Native).value;
                 set => ((Slider) Native).value = value;
             }
         }
