@@ -14,7 +14,7 @@ using static Tests.Build;
 
 namespace Tests
 {
-    /// <summary>The components of part 002, each in a scene of its own run by the stand-in's frames.</summary>
+    /// <summary>The generic components, each in a scene of its own run by the stand-in's frames.</summary>
     public class GenericTests
     {
         [Fact]
