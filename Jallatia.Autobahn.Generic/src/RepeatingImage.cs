@@ -23,11 +23,11 @@ namespace Jallatia.Autobahn.Generic
 				return;
 
 			var spritePixelHeight = sprite.rect.height;
-			var spriteHeight = rTransform.rect.height;
+			var rectHeight = rTransform.rect.height;
 
 			// Scales tiling so one tile fills the rect height, e.g. a 64 px sprite in a 32 unit
 			// rect gives 2.
-			var ppum = spritePixelHeight / spriteHeight;
+			var ppum = spritePixelHeight / rectHeight;
 
 			Image.type = Image.Type.Tiled;
 			Image.pixelsPerUnitMultiplier = ppum;

@@ -53,9 +53,9 @@ namespace Jallatia.Autobahn.News
       var helicopterPosition = helicopter.localPosition;
       var trackingPosition = Tracking.transform.position;
       // This value is used as the move step and as the Slerp and Lerp factor.
-      var time = Speed * Time.deltaTime;
+      var step = Speed * Time.deltaTime;
 
-      helicopter.localPosition = Vector3.MoveTowards(helicopterPosition, Offset, time);
+      helicopter.localPosition = Vector3.MoveTowards(helicopterPosition, Offset, step);
       if (_timeToNextOffset <= 0f)
         ChangeOffset();
       _timeToNextOffset -= Time.deltaTime;
@@ -67,14 +67,14 @@ namespace Jallatia.Autobahn.News
       _timeToNextCamera -= Time.deltaTime;
 
       _camera.transform.rotation = Quaternion.Slerp(_camera.transform.rotation,
-        Quaternion.LookRotation(trackingPosition - _camera.transform.position), time);
+        Quaternion.LookRotation(trackingPosition - _camera.transform.position), step);
       SearchLight.transform.rotation = Quaternion.Slerp(SearchLight.transform.rotation,
-        Quaternion.LookRotation(trackingPosition - SearchLight.transform.position), time);
+        Quaternion.LookRotation(trackingPosition - SearchLight.transform.position), step);
 
       _timeToNextFov -= Time.deltaTime;
       if (_timeToNextFov <= 0f)
         ChangeFov();
-      _camera.fieldOfView = Mathf.Lerp(_camera.fieldOfView, Fov, time);
+      _camera.fieldOfView = Mathf.Lerp(_camera.fieldOfView, Fov, step);
 
       _timeToNextStory -= Time.deltaTime;
       if (_timeToNextStory <= 0f)
